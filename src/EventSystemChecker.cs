@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+// Attach This script to a scene object where you want the Event system if its missing 
+public class EventSystemChecker : MonoBehaviour {
+  public EventSystemChecker() {
+  }
+  
+
+  void Awake() {
+    // This runs in Awake so an EventSystem exists before UI input is handled. An existing one is
+    // reused.
+    if(!FindObjectOfType<EventSystem>()) {
+      GameObject obj = new GameObject("EventSystem");
+      obj.AddComponent<EventSystem>();
+      var m_StandaloneInputModule  = obj.AddComponent<StandaloneInputModule>();
+      // This keeps the module processing input even when it would not activate on its own.
+      m_StandaloneInputModule.forceModuleActive = true;
+    }
+  }
+}
