@@ -1,0 +1,6 @@
+/// <summary>
+/// Log switches: Platform turns on the platform layer's logs.
+/// </summary>
+public static class Debugger {
+  public static bool Platform = true;
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// The value tables of MyPlayerPrefs.
+/// </summary>
+public enum PrefType {
+  Int,
+  Ulong,
+  Float,
+  String
+}
