@@ -4,7 +4,6 @@ using System.Linq;
 using Steamworks;
 
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Wraps Steam user stats, achievements and leaderboards for one app. Every Steam call assumes
@@ -151,6 +150,7 @@ public class SteamAchievementsStats {
     int leaderboardFindIndex;
 
     public void FindLeaderboards() {
+        leaderboards = new SteamLeaderboard_t[Enum.GetNames(typeof(LeaderboardID)).Length];
         leaderboardFindIndex = 0;
         FindNextLeaderboard();
     }
@@ -165,9 +165,8 @@ public class SteamAchievementsStats {
     public void OnLeaderboardFindResult(LeaderboardFindResult_t result, bool bIOFailure, SteamAPICall_t apiCall) {
         if (Debugger.Platform) Debug.Log("OnLeaderboardFindResult " + result.m_bLeaderboardFound + " bIOFailure: " + bIOFailure);
         if (result.m_bLeaderboardFound != 0) {
-            // leaderboards starts with length zero, so this store needs the array to have been
-            // given one slot per LeaderboardID beforehand. A board Steam does not find keeps the
-            // default handle.
+            // FindLeaderboards gave leaderboards one slot per LeaderboardID. A board Steam does not
+            // find keeps the default handle.
             leaderboards[leaderboardFindIndex] = result.m_hSteamLeaderboard;
         }
 
@@ -175,7 +174,7 @@ public class SteamAchievementsStats {
         // marked complete depends only on the check below.
         leaderboardFindIndex++;
 
-        if (leaderboardFindIndex < 0) {
+        if (leaderboardFindIndex < leaderboards.Length) {
             steamPlatform.Invoke("FindNextLeaderboards", 0.02f);
         } else {
             if (Debugger.Platform) Debug.Log("All leaderboards found");

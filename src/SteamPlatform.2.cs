@@ -170,6 +170,11 @@ public class SteamPlatform : MonoBehaviour, IPlatform {
     }
   }
 
+  // SteamAchievementsStats invokes this by name to look up the next leaderboard a few frames on.
+  void FindNextLeaderboards() {
+    steamAchievementsStats.FindNextLeaderboard();
+  }
+
   /// <summary>
   /// Leaderboard lookup starts in Initialize; this reports whether it has found them.
   /// </summary>
