@@ -36,6 +36,11 @@ public class SteamAchievementsStats {
 	private void InitStats() {
 		m_localStatistics = new List<Statistic_t>();
 		m_globalStatistics = new List<Statistic_t>();
+		// One entry per StatisticID in enum order, since every stat call indexes the lists by id.
+		m_localStatistics.Add(new Statistic_t(Statistic_t.StatType.Int, StatisticID.GamesPlayed));
+		m_localStatistics.Add(new Statistic_t(Statistic_t.StatType.Float, StatisticID.PlayTime));
+		m_globalStatistics.Add(new Statistic_t(Statistic_t.StatType.GlobalInt, StatisticID.GamesPlayed));
+		m_globalStatistics.Add(new Statistic_t(Statistic_t.StatType.GlobalFloat, StatisticID.PlayTime));
 	}
 	
 	private void InitAchievements() {
