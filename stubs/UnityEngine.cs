@@ -200,6 +200,8 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             time += deltaTime;
             Input.pressed = buttons;
+            // A coroutine started in this frame takes its next step in the next one.
+            var running = coroutines.ToList();
             foreach (Component component in LiveComponents()) {
                 if (started.Add(component)) Send(component, "Start");
             }
@@ -208,7 +210,7 @@ namespace UnityEngine
                 invokes.Remove(invoke);
                 Send(invoke.target, invoke.method);
             }
-            foreach (var coroutine in coroutines.ToList()) {
+            foreach (var coroutine in running) {
                 if (!coroutine.owner || !coroutine.routine.MoveNext()) coroutines.Remove(coroutine);
             }
             foreach (Component component in LiveComponents()) Send(component, "LateUpdate");
