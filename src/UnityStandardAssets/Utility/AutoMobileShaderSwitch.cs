@@ -30,6 +30,21 @@ namespace UnityStandardAssets.Utility
 
         private void OnEnable()
         {
+            // Every material in the scene whose shader is an original of the list gets its replacement.
+            foreach (var r in FindObjectsOfType<Renderer>())
+            {
+                foreach (var material in r.sharedMaterials)
+                {
+                    foreach (var item in m_ReplacementList.items)
+                    {
+                        if (material.shader == item.original)
+                        {
+                            material.shader = item.replacement;
+                            break;
+                        }
+                    }
+                }
+            }
         }
     }
 }
