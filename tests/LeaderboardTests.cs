@@ -21,6 +21,8 @@ public class LeaderboardTests {
   [Fact]
   public void AScoreReportedBeforeTheBoardsAreFoundIsDropped() {
     SteamPlatform platform = Game.Start();
+    Game.Frames(1);
+    Assert.False(platform.LeaderboardsFound);
     platform.ReportScore(LeaderboardID.HighScore, 10, null);
     Game.Frames(4);
     Assert.Empty(Download(platform, LeaderboardID.HighScore, 1, 10, true));
