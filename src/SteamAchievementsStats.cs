@@ -67,14 +67,12 @@ public class SteamAchievementsStats {
         Achievement_t achievement = m_Achievements[(int)achievementID];
 
         // The cached flag stops a second SetAchievement or StoreStats for the same achievement. It
-        // is set before the Steam call, so a failed call still leaves the achievement marked as
-        // achieved locally.
+        // is set only when the Steam call succeeds, so a failed unlock can be tried again.
         if (achievement.m_bAchieved) return;
-
-        achievement.m_bAchieved = true;
 
         bool success = SteamUserStats.SetAchievement(achievement.m_strAchievementID);
         if (success) {
+            achievement.m_bAchieved = true;
             SteamUserStats.StoreStats();
         }
     }

@@ -25,6 +25,7 @@ public class SteamPlatform : MonoBehaviour, IPlatform {
 
   /// <summary>
   /// If SteamManager is not initialized, nothing is created and _status keeps its default value.
+  /// initComplete, when given, is told at the end whether the platform was initialized.
   /// </summary>
   public void Initialize (Action<bool> initComplete = null) {
     if( SteamManager.Initialized ) {
@@ -47,6 +48,7 @@ public class SteamPlatform : MonoBehaviour, IPlatform {
      // MyPlayerPrefs is initialized only on this path; it pairs with the Save in Shutdown.
      MyPlayerPrefs.Initialize();
     }
+    if( initComplete != null ) initComplete( _status == PlatformStatus.Initalized );
   }
   /// <summary>
   /// Unity calls this before the application exits, so prefs are saved on a normal quit.

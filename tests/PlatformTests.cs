@@ -18,6 +18,9 @@ public class PlatformTests {
     Assert.False(platform.LeaderboardsFound);
     Game.Frames(3);
     Assert.True(platform.LeaderboardsFound);
+    bool? started = null;
+    platform.Initialize(ok => started = ok);
+    Assert.True(started);
   }
 
   [Fact]
