@@ -1,184 +1,208 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
+using Steamworks;
 
 /// <summary>
-/// Holds one achievement entry; m_bAchieved always starts false and is set elsewhere.
+/// IPlatform backed by Steamworks. The helper objects exist only after Initialize runs with
+/// SteamManager initialized, and every other member assumes that.
 /// </summary>
-public class Achievement_t
-{
-    public AchievementID m_eId;			                // The id to use when calling the Steam API
-    public string m_strAchievementID;		            // The API name
-    public string m_strName;				            // The name of the achievement
-    public string m_strDescription;		                // The description of what the achievement is
-    public bool m_bAchieved;			                // Stored here so we know if the achievement is achieved or not
+public class SteamPlatform : MonoBehaviour, IPlatform {
+  private CGameID m_GameID;
 
-    public Achievement_t(AchievementID id, string achievementID, string name, string desc)
-    {
-        m_eId = id;
-        m_strAchievementID = achievementID;
-        m_strName = name;
-        m_strDescription = desc;
-        m_bAchieved = false;
+  #region Variables
+   SteamAchievementsStats steamAchievementsStats;
+  public SteamAchievementsStats AchievementsStats { get { return steamAchievementsStats;}}
+  SteamCloud steamCloud;
+  public SteamCloud Cloud { get { return steamCloud; } }
+  SteamUtilities steamUtilities;
+  public SteamUtilities Utilities { get { return steamUtilities; } }
+  #endregion
+
+  #region IPlatform
+  // Global references
+  PlatformStatus _status;
+
+  /// <summary>
+  /// If SteamManager is not initialized, nothing is created and _status keeps its default value.
+  /// initComplete, when given, is told at the end whether the platform was initialized.
+  /// </summary>
+  public void Initialize (Action<bool> initComplete = null) {
+    if( SteamManager.Initialized ) {
+      if( Debugger.Platform ) Debug.Log("SteamPlatform.Initialize()");
+
+      steamAchievementsStats = new SteamAchievementsStats(this);
+      steamCloud = new SteamCloud();
+      steamUtilities = new SteamUtilities();
+
+
+      // The helpers must be constructed first because these requests go through
+      // steamAchievementsStats.
+      steamAchievementsStats.RequestUserStats();
+      steamAchievementsStats.RequestGlobalStats();
+      steamAchievementsStats.FindLeaderboards();
+
+      // Expose
+      _status = PlatformStatus.Initalized;
+
+     // MyPlayerPrefs is initialized only on this path; it pairs with the Save in Shutdown.
+     MyPlayerPrefs.Initialize();
     }
+    if( initComplete != null ) initComplete( _status == PlatformStatus.Initalized );
+  }
+  /// <summary>
+  /// Unity calls this before the application exits, so prefs are saved on a normal quit.
+  /// </summary>
+  void OnApplicationQuit () {
+    Shutdown();
+  }
+
+  public void Shutdown () {
+    MyPlayerPrefs.Save();
+  }
+
+  public GamePlatform GamePlatform { get { return GamePlatform.SteamMac; } }
+  public bool IsPlatform (GamePlatform platform) { return GamePlatform == platform; }
+  public PlatformStatus Status { get { return _status; } }
+
+  public void Authenticate (Action<bool> authComplete = null) {
+  }
+  public bool AuthenticationInProgress { get { return false; } }
+  public bool Authenticated { get { return false; } }
+  public void SignOut () {
+  }
+
+
+
+  //---- Access Methods ----
+  public void UnlockAchievement (AchievementID achievementID) {
+    // Storing right after unlocking sends the unlock at once. ResetAchievement and
+    // ProgressAchievement do not store here.
+    steamAchievementsStats.UnlockAchievement( achievementID );
+    steamAchievementsStats.StoreStats();
+  }
+  public  void ResetAchievement(AchievementID achievementID) {
+    steamAchievementsStats.ResetAchievement( achievementID );
+  }
+  public void ProgressAchievement (AchievementID achievementID, uint currProgress, uint maxProgress) {
+    steamAchievementsStats.ProgressAchievement(achievementID, currProgress, maxProgress);
+  }
+  public void ShowAchievements () {
+    SteamFriends.ActivateGameOverlay("Achievements");
+  }
+
+  //--------
+
+  public void ReportScore(LeaderboardID leaderboard, int score,int[] data, bool forceUpdate = false) {
+    // ForceUpdate replaces the entry even with a worse score. KeepBest changes it only if the new
+    // score is better by the board's sort order.
+    if (forceUpdate) {
+      steamAchievementsStats.ReportScore(leaderboard, score, data, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodForceUpdate);
+    } else {
+      steamAchievementsStats.ReportScore(leaderboard, score, data, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest);
+    }
+  }
+
+  public void ShowLeaderboards() {
+    SteamFriends.ActivateGameOverlay("Achievements");
+  }
+  //---- File Methods ----
+
+  public bool IsFileExists (string filePath) {
+    return steamCloud.IsFileExists( filePath );
+  }
+  public bool ReadFile (string filePath, out byte[] data) {
+    return steamCloud.ReadFile( filePath, out data );
+  }
+  public bool WriteFile (string filePath, byte[] data) {
+    return steamCloud.WriteFile( filePath, data );
+  }
+  public void DeleteFile (string filePath) {
+    steamCloud.DeleteFile( filePath );
+  }
+  public void MoveFile (string srcFilePath, string dstFilePath) {
+    steamCloud.MoveFile( srcFilePath, dstFilePath );
+  }
+  public void CopyFile (string srcFilePath, string dstFilePath) {
+    steamCloud.CopyFile( srcFilePath, dstFilePath );
+  }
+  //---- Steam Specific Methods ----
+
+  public void RequestCurrentStats(System.Action<bool> onStatsReceived =null) {
+    steamAchievementsStats.RequestCurrentStats(onStatsReceived);
+  }
+  public void RequestGlobalStats(System.Action<bool> onStatsReceived = null) {
+    steamAchievementsStats.RequestGlobalStats(onStatsReceived);
+  }
+  public int GetIntUserStat(StatisticID stat) {
+    return steamAchievementsStats.GetIntLocalStat(stat);
+  }
+
+  public long GetIntGloblStat(StatisticID stat) {
+    return steamAchievementsStats.GetIntGlboalStat(stat);
     
+  }
+  public float GetFloatUserStat(StatisticID stat) {
+    return steamAchievementsStats.GetFloatLocalStat( stat );
+    
+  }
+
+  public double GetFloatGloblStat (StatisticID stat) {
+    return steamAchievementsStats.GetFloatGlboalStat(stat);
+  }
+
+  public void SetStatsFloat(StatisticID statID, float value, bool send = true) {
+    steamAchievementsStats.SetStatsFloat(statID, value,send);
+  }
+   public void SetStatsInt(StatisticID statID, int value, bool send = true) {
+    steamAchievementsStats.SetStatsInt(statID, value, send);
+  }
+  public  bool StoreStats() {
+    return steamAchievementsStats.StoreStats();
+  }
+
+  //--------
+  public void DownloadLeaderboardEntries (LeaderboardID leaderboardID, int rangeStart, int rangeEnd, bool isFull, System.Action<List<LeaderboardEntry_t>> onLeaderboardDownloaded= null)
+    {
+    // Both variants take the same range and callback; isFull selects only which one is called.
+    if(isFull) {
+      steamAchievementsStats.DownloadLeaderboardEntriesFull( leaderboardID, rangeStart, rangeEnd, onLeaderboardDownloaded );
+    } else {
+      steamAchievementsStats.DownloadLeaderboardEntries( leaderboardID, rangeStart, rangeEnd, onLeaderboardDownloaded );
+    }
+  }
+
+  // SteamAchievementsStats invokes this by name to look up the next leaderboard a few frames on.
+  void FindNextLeaderboards() {
+    steamAchievementsStats.FindNextLeaderboard();
+  }
+
+  /// <summary>
+  /// Leaderboard lookup starts in Initialize; this reports whether it has found them.
+  /// </summary>
+  public bool LeaderboardsFound { get { return steamAchievementsStats.LeaderboardFound; } }
+
+  public void SetLeaderboardUploadedCallback (System.Action<LeaderboardID, LeaderboardScoreUploaded_t> callback) {
+    steamAchievementsStats.SetLeaderboardUploadedCallback(callback);
+  }
+
+  public bool IsOverlayActive() {
+    return steamUtilities.IsOverlayActive;
+  }
+
+  public int GetVersion {
+    get { return 0; }
+  }
+  
+  public int GetLanguage {
+    get { return 0; }
+  }
+
+  public void OpenURL(string url)
+  {
+    // The page opens in the Steam overlay browser, so the overlay must be enabled for anything to
+    // show.
+    SteamFriends.ActivateGameOverlayToWebPage(url);
+  }
 }
-
-/// <summary>
-/// One user or global statistic, keeping a cached value for each numeric type.
-/// </summary>
-public class Statistic_t
-{
-    public enum StatType
-    {
-        Int,
-        Float,
-        GlobalInt,
-        GlobalFloat
-    }
-        
-    public StatisticID id;
-    public StatType statType;
-    public string statName;
-
-    public float floatValue;
-    public double doubleValue;
-    public int intValue;
-    public long longValue;
-
-    /// <summary>
-    /// Uses the enum member name as the name sent to the store.
-    /// </summary>
-    public Statistic_t(StatType statType, StatisticID statID)
-        : this(statType, statID, statID.ToString())
-    {
-    }
-
-    public Statistic_t(StatType statType, StatisticID statID, string name)
-    {
-        id = statID;
-        statName = name;
-        this.statType = statType;
-        floatValue = 0;
-        doubleValue = 0.0;
-        intValue = 0;
-        longValue = 0;
-    }   
-
-    /// <summary>
-    /// Global types are read only here and return false with a warning.
-    /// </summary>
-    public bool SetStat(int value)
-    {
-        switch (statType) {
-            case StatType.Int:
-                intValue = value;
-                return Steamworks.SteamUserStats.SetStat(statName, intValue);
-            case StatType.Float:
-                // An Int value given to a Float stat is stored as float.
-                floatValue = value; 
-                return Steamworks.SteamUserStats.SetStat(statName, floatValue);
-            default:
-                Debug.LogWarning("Trying to set global statistic " + id);
-                return false;
-        }
-    }
-
-    public bool SetStat(float value)
-    {
-        switch (statType) {
-            case StatType.Int:
-                // Rounds to the nearest integer, with halves going to the even one, so 2.5 gives
-                // 2.
-                intValue = Mathf.RoundToInt(value);
-                return Steamworks.SteamUserStats.SetStat(statName, intValue);
-            case StatType.Float:
-                floatValue = value;
-                return Steamworks.SteamUserStats.SetStat(statName, floatValue);
-            default:
-                Debug.LogWarning("Trying to set global statistic " + id);
-                return false;
-        }
-    }
-
-    /// <summary>
-    /// On failure the cached value for this type is reset to zero and false is returned.
-    /// </summary>
-    public bool GetStat()
-    {
-        bool success = false;
-
-        switch (statType) {
-            case StatType.Int:
-                success = Steamworks.SteamUserStats.GetStat(statName, out intValue);
-                if (!success) {
-                    intValue = 0;
-                    if (Debugger.Platform)
-                    {
-                        Debug.Log(string.Format("Stat receive failed: {0}", id));
-                    }
-                }
-                else
-                {
-                    if (Debugger.Platform)
-                    {
-                        Debug.Log(string.Format("Stat received: {0}, value {1}", id, intValue));
-                    }
-                }
-                return success;
-            case StatType.Float:
-                success = Steamworks.SteamUserStats.GetStat(statName, out floatValue);
-                if (!success) {
-                    floatValue = 0.0f;
-                    if (Debugger.Platform)
-                    {
-                        Debug.Log(string.Format("Stat receive failed: {0}", id));
-                    }
-                }
-                else
-                {
-                    if (Debugger.Platform)
-                    {
-                        Debug.Log(string.Format("Stat received: {0}, value {1}", id, floatValue));
-                    }
-                }
-                return success;
-            case StatType.GlobalInt:
-                // Global integer stats come back as 64 bit values, so they go into longValue, not
-                // intValue.
-                success = Steamworks.SteamUserStats.GetGlobalStat(statName, out longValue);
-                if (!success) {
-                    longValue = 0;
-                    if (Debugger.Platform)
-                    {
-                        Debug.Log(string.Format("Global stat receive failed: {0}", id));
-                    }
-                }
-                else
-                {
-                    if (Debugger.Platform)
-                    {
-                        Debug.Log(string.Format("Global stat received: {0}, value {1}", id, longValue));
-                    }
-                }
-                return success;
-            case StatType.GlobalFloat:
-                success = Steamworks.SteamUserStats.GetGlobalStat(statName, out doubleValue);
-                if (!success) {
-                    doubleValue = 0.0;
-                    if (Debugger.Platform)
-                    {
-                        Debug.Log(string.Format("Global stat receive failed: {0}", id));
-                    }
-                }
-                else
-                {
-                    if (Debugger.Platform)
-                    {
-                        Debug.Log(string.Format("Global stat received: {0}, value {1}", id, doubleValue));
-                    }
-                }
-                return success;
-        }
-
-        return success;
-    }
-}
+#endregion
