@@ -12,9 +12,9 @@ public class EventSystemChecker : MonoBehaviour {
     if(!FindObjectOfType<EventSystem>()) {
       GameObject obj = new GameObject("EventSystem");
       obj.AddComponent<EventSystem>();
-      var m_StandaloneInputModule  = obj.AddComponent<StandaloneInputModule>();
+      var standaloneInputModule = obj.AddComponent<StandaloneInputModule>();
       // This keeps the module processing input even when it would not activate on its own.
-      m_StandaloneInputModule.forceModuleActive = true;
+      standaloneInputModule.forceModuleActive = true;
     }
   }
 }

@@ -129,8 +129,8 @@ public class SteamAchievementsStats {
                 if (leaderboards[i].m_SteamLeaderboard == result.m_hSteamLeaderboard.m_SteamLeaderboard) {
                     if (Debugger.Platform) Debug.Log("Leaderboard found " + (LeaderboardID)i);
 
-                    if (onLeaderboardUplodedCallback != null) {
-                        onLeaderboardUplodedCallback((LeaderboardID)i, result);
+                    if (onLeaderboardUploadedCallback != null) {
+                        onLeaderboardUploadedCallback((LeaderboardID)i, result);
                     }
 
                     break;
@@ -139,10 +139,10 @@ public class SteamAchievementsStats {
         }
     }
 
-    Action<LeaderboardID, LeaderboardScoreUploaded_t> onLeaderboardUplodedCallback;
+    Action<LeaderboardID, LeaderboardScoreUploaded_t> onLeaderboardUploadedCallback;
 
     public void SetLeaderboardUploadedCallback(Action<LeaderboardID, LeaderboardScoreUploaded_t> callback) {
-        onLeaderboardUplodedCallback = callback;
+        onLeaderboardUploadedCallback = callback;
     }
 
     bool leaderboardsFound;
