@@ -2,10 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 // Attach This script to a scene object where you want the Event system if its missing 
 public class EventSystemChecker : MonoBehaviour {
-  public EventSystemChecker() {
-  }
-  
-
   void Awake() {
     // This runs in Awake so an EventSystem exists before UI input is handled. An existing one is
     // reused.

@@ -270,8 +270,7 @@ public class MyPlayerPrefs {
         try
         {
             byte[] bytes;
-            bool noError = Platform.Current.ReadFile(slotName, out bytes);
-            if (noError == false)
+            if (!Platform.Current.ReadFile(slotName, out bytes))
             {
                 Debug.LogWarning("Error while reading save game.");
             }
@@ -280,13 +279,12 @@ public class MyPlayerPrefs {
             // A file of 4 bytes or fewer is treated as unencrypted and parsed as plain data.
             if (bytes.Length > sizeof(int))
             {
-                int i = 0;
                 // Only an exact FF 00 FF 00 prefix marks an encrypted file; anything else is read
                 // raw.
-                isEncrypt = (bytes[i] == 0xFF) && (bytes[i + 1] == 0x00) && (bytes[i + 2] == 0xFF) && (bytes[i + 3] == 0x00);
+                isEncrypt = (bytes[0] == 0xFF) && (bytes[1] == 0x00) && (bytes[2] == 0xFF) && (bytes[3] == 0x00);
                 if (isEncrypt)
                 {
-                    saveVersion = bytes[i + 4];
+                    saveVersion = bytes[4];
                 }
             }
             if (isEncrypt)

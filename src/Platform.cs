@@ -19,7 +19,7 @@ public class Platform : MonoBehaviour {
 
     public static bool IsExist()
     {
-        return (_platform == null) ? false : true;
+        return _platform != null;
     }
 
     /// <summary>
@@ -48,11 +48,8 @@ public class Platform : MonoBehaviour {
         platform.name = "Platform";
         // Kept alive across scene loads so later accesses keep the same instance.
         DontDestroyOnLoad(platform);
-        
-        IPlatform platObj = null;
 
-        platObj = platform.AddComponent<SteamPlatform>();
-        return platObj;
+        return platform.AddComponent<SteamPlatform>();
     }
 
     /// <summary>

@@ -64,7 +64,7 @@ public class SteamAchievementsStats {
             if (Debugger.Platform) Debug.LogWarning("Unlock achievement index out of range: " + achievementIndex);
             return;
         }
-        Achievement_t achievement = m_Achievements[(int)achievementID];
+        Achievement_t achievement = m_Achievements[achievementIndex];
 
         // The cached flag stops a second SetAchievement or StoreStats for the same achievement. It
         // is set only when the Steam call succeeds, so a failed unlock can be tried again.
@@ -257,7 +257,7 @@ public class SteamAchievementsStats {
                     if (ret) {
                         achievement.m_strName = SteamUserStats.GetAchievementDisplayAttribute(achievement.m_strAchievementID, "name");
                         achievement.m_strDescription = SteamUserStats.GetAchievementDisplayAttribute(achievement.m_strAchievementID, "desc");
-                        SteamUserStats.GetAchievement(achievement.m_strAchievementID.ToString(), out achievement.m_bAchieved);
+                        SteamUserStats.GetAchievement(achievement.m_strAchievementID, out achievement.m_bAchieved);
                         if (Debugger.Platform) Debug.Log(achievement.m_strName + " " + achievement.m_strDescription + " , achieved " + achievement.m_bAchieved);
                     } else {
                         if (Debugger.Platform) Debug.LogWarning("SteamUserStats.GetAchievement failed for Achievement " + achievement.m_strAchievementID + "\nIs it registered in the Steam Partner site?");
@@ -326,7 +326,7 @@ public class SteamAchievementsStats {
             Array.Copy(data, details, Mathf.Min(details.Length, data.Length));
         }
 
-        SteamAPICall_t call = SteamUserStats.UploadLeaderboardScore(leaderboards[lid], uploadMethod, score, details, 3);
+        SteamAPICall_t call = SteamUserStats.UploadLeaderboardScore(leaderboards[lid], uploadMethod, score, details, details.Length);
         // Each upload gets its own CallResult, so several uploads can be in flight at once. The
         // list keeps each one referenced until its result arrives.
         CallResult<LeaderboardScoreUploaded_t> results = Steamworks.CallResult<LeaderboardScoreUploaded_t>.Create(OnLeaderboardScoreUploaded);
@@ -425,7 +425,7 @@ public class SteamAchievementsStats {
 			// read but not returned to the caller.
 			int[] details = new int[32];
 			LeaderboardEntry_t entry = new LeaderboardEntry_t();
-			if (SteamUserStats.GetDownloadedLeaderboardEntry(pCallback.m_hSteamLeaderboardEntries, i, out entry, details, 32)) {
+			if (SteamUserStats.GetDownloadedLeaderboardEntry(pCallback.m_hSteamLeaderboardEntries, i, out entry, details, details.Length)) {
 				resultList.Add(entry);
 			} else {
 				if (Debugger.Platform) Debug.LogWarning("Entry failed " + i);

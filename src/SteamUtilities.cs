@@ -26,7 +26,7 @@ public class SteamUtilities {
     m_GameID = new CGameID(SteamUtils.GetAppID());
     // Keeping the Callback in a field keeps it alive, since a collected Callback stops receiving
     // events.
-    m_GameOverlayActivated = Callback<GameOverlayActivated_t>.Create(new Callback<GameOverlayActivated_t>.DispatchDelegate(OnGameOverlayActivated ));
+    m_GameOverlayActivated = Callback<GameOverlayActivated_t>.Create(OnGameOverlayActivated);
   }
   private void OnGameOverlayActivated(GameOverlayActivated_t pCallback) {
     // m_bActive is a byte, and any nonzero value means the overlay opened.
